@@ -1,0 +1,44 @@
+/// <summary>
+/// Shared enumerations: Bezier control-point modes, the game mode that XPlayer and XFish check for
+/// Predator, and controller connection, API status and battery states, which use Error = -1.
+/// </summary>
+public enum BezierControlPointMode
+{
+    Free,
+    Aligned,
+    Mirrored
+}
+public enum GameMode
+{
+    Predator,
+    Free
+}
+public enum GvrConnectionState
+{
+    Error = -1,
+    Disconnected,
+    Scanning,
+    Connecting,
+    Connected,
+}
+public enum GvrControllerApiStatus
+{
+    Error = -1,
+    Ok,
+    Unsupported,
+    NotAuthorized,
+    Unavailable,
+    ApiServiceObsolete,
+    ApiClientObsolete,
+    ApiMalfunction
+}
+public enum GvrControllerBatteryLevel
+{
+    Error = -1,
+    Unknown,
+    CriticalLow,
+    Low,
+    Medium,
+    AlmostFull,
+    Full
+}

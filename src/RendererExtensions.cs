@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class RendererExtensions
+{
+	public static bool IsVisibleFrom(this Renderer renderer, Camera camera)
+	{
+		if (camera == null) return false;
+		
+		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(camera);
+
+		return GeometryUtility.TestPlanesAABB(planes, renderer.bounds);
+	}
+}

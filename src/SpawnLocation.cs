@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SpawnLocation : MonoBehaviour
+{
+    public Collider GetCollider()
+    {
+        return GetComponentInChildren<Collider>();
+    }
+}
