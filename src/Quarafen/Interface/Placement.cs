@@ -35,7 +35,7 @@ namespace Quarafen.Interface
                 return;
             }
             gameObject.layer = AdManager.QuarafenLayer;
-            if (AdManager.Instance.currentState == AdManager.AdManagerState.Initial)
+            if (AdManager.Instance.currentState == AdManager.AdManagerState.Uninitialized)
             {
                 AdManager.Instance.Initialize();
             }

@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.VR;
-using QuarafenJson;
+using static Quarafen.Internal.QuarafenJson;
 
 namespace Quarafen.Internal {
 	public class RemoteConnectionManager : DependentSingleton<RemoteConnectionManager> {
