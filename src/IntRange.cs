@@ -1,0 +1,6 @@
+[System.Serializable]
+public class IntRange
+{
+    public int min;
+    public int max;
+}
