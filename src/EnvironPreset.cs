@@ -14,9 +14,13 @@ public class EnvironPreset {
     
     public void Blend(EnvironPreset other, float t)
     {
+        fogColor = Color.Lerp(fogColor, other.fogColor, t);
+        fogDensity = Mathf.Lerp(fogDensity, other.fogDensity, t);
     }
 
     public void Setup()
     {
+        RenderSettings.fogColor = fogColor;
+        RenderSettings.fogDensity = fogDensity;
     }
 }

@@ -38,7 +38,7 @@ public class FearGoal : Goal
 		{
 			dirToTarget = Random.onUnitSphere;
 		}
-		Owner.agent.MoveTo(dirToTarget * Owner.Size * distance, speed, speed);
+		Owner.agent.MoveTo(pos + dirToTarget * Owner.Size * distance, speed, speed);
 
 		return Random.Range(delayMin, delayMax);
 	}

@@ -5,10 +5,12 @@ public class IngameMenu : MonoBehaviour
 {
     public void BoostSpeed()
     {
+        FindObjectOfType<XPlayer>().GiveAdsReward();
     }
 
     public void UnlockFreeMode()
     {
+        Platform.UnlockCaverns("Caverns");
     }
 
     public void StartGame()

@@ -175,7 +175,7 @@ public class VastParser {
             case "start": return VastEventType.Start;
             case "midpoint": return VastEventType.Midpoint;
             case "firstQuartile": return VastEventType.FirstQuartile;
-            case "thirdQuartile": return VastEventType.SecondQuartile;
+            case "thirdQuartile": return VastEventType.ThirdQuartile;
             case "fourthQuartile": return VastEventType.FourthQuartile;
             case "complete": return VastEventType.Complete;
             // Any other name, including an empty one, is logged at debug level and mapped to

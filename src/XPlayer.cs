@@ -273,6 +273,7 @@ public class XPlayer : MonoBehaviour
         });
 
         Score.PushBest();
+        PrintHighScores();
         // Any ads bonus granted through GiveAdsReward ends with the game.
         moveScript.RemoveAdsBonus();
     }

@@ -19,6 +19,16 @@ namespace Quarafen.Interface
         {
             AdManager.Instance.Initialize();
         }
+
+        void OnApplicationPause(bool pauseStatus)
+        {
+            AdManager.Instance.OnApplicationPause(pauseStatus);
+        }
+
+        void OnApplicationQuit()
+        {
+            AdManager.Instance.OnApplicationQuit();
+        }
         #endregion
     }
 }

@@ -684,7 +684,7 @@ namespace Quarafen.Internal
 			Instance.sceneObject3dPlacementsByPlacementId = new Dictionary<string, PlacementAccessor>();
 		}
 
-		void OnApplicationPause(bool pauseStatus)
+		internal void OnApplicationPause(bool pauseStatus)
 		{
 			// Pause and resume are reported only after the manager reaches Validated, the state
 			// that reported the session start.
@@ -701,7 +701,7 @@ namespace Quarafen.Internal
 			}
 		}
 
-		void OnApplicationQuit()
+		internal void OnApplicationQuit()
 		{
 			// The session end is reported only if the session start was reported, meaning the
 			// state is Validated.
