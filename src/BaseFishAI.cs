@@ -181,7 +181,7 @@ public class BaseFishAI : MonoBehaviour, IWorldObject, ISchedulable, IPriorityCa
 			foreach (var go in closeObjects)
 			{
 				var f = go as BaseFishAI;
-				if (f != null && f.Size <= size)
+				if (f != null && f.Size <= size && f.Position != pos)
 				{
 					f.FearFrom(pos);
 				}

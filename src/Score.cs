@@ -137,7 +137,7 @@ public class Score
     {
         CheckPrefix();
 
-        return PlayerPrefs.GetInt(this.GamePrefix + this.GameMode + EternalHighScore, 0);
+        return PlayerPrefs.GetInt(this.GamePrefix + this.GameMode + EternalHighScore + 0, 0);
     }
 
     public bool PushBest()

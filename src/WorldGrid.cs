@@ -186,6 +186,7 @@ public class WorldGrid : MonoBehaviour
 		if (obj.Cell.HasValue)
 		{
 			Remove(obj.Cell.Value, obj);
+			obj.Cell = null;
 		}
 	}
 
