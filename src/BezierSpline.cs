@@ -1,7 +1,6 @@
 /*
  * Spline of cubic Bezier curves whose control points lie in local space; curves share their end
- * points (0-1-2-3, 3-4-5-6, ...). A looped spline ends on its first point. t runs from 0 to 1 over
- * the whole spline, and points and directions come out in world space.
+ * points (0-1-2-3, 3-4-5-6, ...). t runs from 0 to 1 over the whole spline, and points and directions come out in world space.
  */
 using UnityEngine;
 
@@ -9,20 +8,7 @@ public class BezierSpline : MonoBehaviour
 {
 	public Vector3[] points;
 
-	[SerializeField]
-	private bool loop;
-
-	public bool Loop {
-		get { return loop; }
-		set
-		{
-			loop = value;
-			if (value)
-			{
-				points[points.Length - 1] = points[0];
-			}
-		}
-	}
+	public bool Loop;
 
 	int CurveCount {
 		get { return (points.Length - 1) / 3; }
