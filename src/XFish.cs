@@ -63,6 +63,7 @@ public class XFish : Poolable
                 {
                     var ai = GetComponent<BaseFishAI>();
                     if (ai != null) ai.FearFrom(player.transform.position);
+                    player.OnKill();
                     return;
                 }
 
