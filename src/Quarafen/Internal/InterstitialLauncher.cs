@@ -121,6 +121,7 @@ namespace Quarafen.Internal
 
 		private void HandleVideoStarted()
 		{
+			MoviePlayer.OnVideoStarted -= HandleVideoStarted;
 			// Handle Apex events
 			RemoteConnectionManager.SubmitRemoteEvent(new ImpressionEvent(playOperationInfo.adUnit.info));
 			RemoteConnectionManager.SubmitRemoteEvent(new EnterGazeEvent(playOperationInfo.adUnit.info));
