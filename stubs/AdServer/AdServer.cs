@@ -150,12 +150,12 @@ public class AdServer
         string escaped = Uri.EscapeDataString(id);
         if (id.StartsWith("video2d-") || id.StartsWith("video3d-"))
         {
-            return common + "\"type\":\"interstitial\",\"adType\":\"" + id.Substring(0, 7) + "\",\"vast\":false,\"url\":\"" + BaseUrl + "/media/" + escaped + ".mp4\","
+            return common + "\"type\":\"interstitial\",\"adType\":\"" + id.Substring(0, 7) + "\",\"vast\":false,\"url\":\"" + BaseUrl + "/media/" + escaped + "-" + number + ".mp4\","
                 + "\"clickthroughUrl\":\"" + BaseUrl + "/landing/" + escaped + "\",\"duration\":\"00:00:15\"}";
         }
         if (id.StartsWith("vast-"))
         {
-            return common + "\"type\":\"interstitial\",\"adType\":\"video2d\",\"vast\":true,\"url\":\"" + BaseUrl + "/vast/wrapper/" + escaped + ".xml\"}";
+            return common + "\"type\":\"interstitial\",\"adType\":\"video2d\",\"vast\":true,\"url\":\"" + BaseUrl + "/vast/wrapper/" + escaped + "-" + number + ".xml\"}";
         }
         if (id.StartsWith("object3d-") || id.StartsWith("YOUR_PLACEMENT_ID"))
         {

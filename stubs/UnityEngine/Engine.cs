@@ -37,6 +37,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Func<bool> waiting;
         internal bool done;
+        internal int frame;
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
         internal void Stop() { done = true; }
     }
@@ -55,6 +56,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (var go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); behaviours.Clear(); awoken.Clear(); live.Clear(); started.Clear();
             coroutines = new List<Coroutine>(); doomed.Clear();
             deferred = 0; pendingScene = null; activeScene = "";
@@ -160,9 +162,16 @@ namespace UnityEngine
 
         internal static void EndOfFrame()
         {
+            DestroyDue();
+            if (pendingScene == null) return;
+            LoadNow();
+            DestroyDue();
+        }
+
+        static void DestroyDue()
+        {
             foreach (var d in doomed.ToArray())
                 if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
-            if (pendingScene != null) LoadNow();
         }
 
         internal static void Destroy(Object obj, float t)
@@ -250,13 +259,14 @@ namespace UnityEngine
         static void StepCoroutines()
         {
             foreach (var co in coroutines.ToArray())
-                if (!co.done && (co.waiting == null || !co.waiting())) Step(co);
+                if (!co.done && co.frame != Time.frameCount && (co.waiting == null || !co.waiting())) Step(co);
             coroutines = coroutines.Where(c => !c.done).ToList();
         }
 
         static void Step(Coroutine co)
         {
             co.waiting = null;
+            co.frame = Time.frameCount;
             while (!co.done)
             {
                 var top = co.stack.Peek();

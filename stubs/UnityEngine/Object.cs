@@ -100,8 +100,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var found = new List<T>();
-            Collect(transform, includeInactive, found);
+            var found = new List<T>(components.OfType<T>());
+            foreach (var child in transform.children.ToArray()) Collect(child, includeInactive, found);
             return found.ToArray();
         }
         static void Collect<T>(Transform t, bool includeInactive, List<T> found)

@@ -13,6 +13,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30f;
         public static readonly List<string> Logs = new List<string>();
         public static bool QuitRequested { get; internal set; }
+        static bool quitSent;
         public static bool IsEditor { get { return Application.isEditor; } set { Application.isEditor = value; } }
         public static bool IsDebugBuild { get { return Debug.isDebugBuild; } set { Debug.isDebugBuild = value; } }
         public static string DataPath { get { return Application.dataPath; } set { Application.dataPath = value; } }
@@ -29,7 +30,7 @@ namespace UnityEngine
             pressed.Clear(); Input.held.Clear(); Input.down.Clear();
             captions.Clear(); GUILayout.pressed.Clear(); NextFrame.Clear();
             Time.time = Time.deltaTime = 0f; Time.frameCount = 0;
-            QuitRequested = false;
+            QuitRequested = quitSent = false;
             IsEditor = IsDebugBuild = false;
             PersistentDataPath = Path.Combine(Path.GetTempPath(), "unityhost-" + Guid.NewGuid().ToString("N"));
             DataPath = PersistentDataPath;
@@ -80,10 +81,18 @@ namespace UnityEngine
             Time.time += FrameTime;
             Time.frameCount++;
             Engine.Frame();
+            if (QuitRequested && !quitSent) { quitSent = true; Broadcast("OnApplicationQuit"); }
             foreach (var key in pressed) Input.held.Remove(key);
             pressed.Clear();
             Input.down.Clear();
             GUILayout.pressed.Clear();
+        }
+
+        public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
+
+        static void Broadcast(string message, params object[] args)
+        {
+            foreach (var b in Engine.behaviours.ToArray()) if (Engine.IsLive(b)) Engine.Send(b, message, args);
         }
 
         public static void Run(float seconds)
