@@ -146,7 +146,7 @@ public class GameTests
         float step = Vector3.Distance(from, move.transform.position);
         Assert.Equal(move.Speed * UnityHost.FrameTime, step, 4);
         UnityHost.Hold(KeyCode.LeftShift, true);
-        xp.GiveAdsReward();
+        xp.GameOverPanel.GetComponent<IngameMenu>().BoostSpeed();
         from = move.transform.position;
         UnityHost.Frame();
         Assert.Equal(2f * move.SpeedBonusMul * step, Vector3.Distance(from, move.transform.position), 4);
