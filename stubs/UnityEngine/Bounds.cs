@@ -10,9 +10,9 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
 
-        public Vector3 center { get => _center; set => _center = value; }
-        public Vector3 extents { get => _extents; set => _extents = value; }
-        public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
+        public Vector3 center { get => _center; }
+        public Vector3 extents { get => _extents; }
+        public Vector3 size { get => _extents * 2f; }
         public Vector3 min => _center - _extents;
         public Vector3 max => _center + _extents;
 
@@ -35,19 +35,11 @@ namespace UnityEngine
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
 
-        public bool Intersects(Bounds b)
-        {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
-
         public Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return new Vector3(Math.Max(lo.x, Math.Min(p.x, hi.x)), Math.Max(lo.y, Math.Min(p.y, hi.y)), Math.Max(lo.z, Math.Min(p.z, hi.z)));
         }
-
-        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
 
         public bool IntersectRay(Ray ray, out float distance)
         {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Color (float RGBA) and Color32 (byte RGBA), with Unity's named colours and conversions.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -28,8 +27,6 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     [Serializable]

@@ -7,31 +7,18 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -92,8 +79,7 @@ namespace UnityEngine
         internal static Component Add(GameObject go, Type type, bool required = true)
         {
             if (required) foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1 })
-                    if (t != null && go.GetComponent(t) == null) Add(go, t);
+                if (go.GetComponent(req.m_Type0) == null) Add(go, req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             if (c is Transform)
             {
@@ -135,7 +121,7 @@ namespace UnityEngine
         {
             if (value ? !live.Add(b) : !live.Remove(b)) return;
             if (!(b is MonoBehaviour)) return;
-            if (!value) StopCoroutines((MonoBehaviour)b, null);
+            if (!value) StopCoroutines((MonoBehaviour)b);
             Send(b, value ? "OnEnable" : "OnDisable");
         }
 
@@ -245,9 +231,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in coroutines) if (co.owner == owner && (routine == null || co.stack.Contains(routine))) co.done = true;
+            foreach (var co in coroutines) if (co.owner == owner) co.done = true;
         }
 
         internal static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float time)
@@ -288,7 +274,6 @@ namespace UnityEngine
                 else if (y is Coroutine) { var other = (Coroutine)y; co.waiting = () => !other.done; }
                 else if (y is AsyncOperation) { var op = (AsyncOperation)y; co.waiting = () => !op.isDone; }
                 else if (y is WWW) { var www = (WWW)y; co.waiting = () => !www.isDone; }
-                else if (y is CustomYieldInstruction) { var c = (CustomYieldInstruction)y; co.waiting = () => c.keepWaiting; }
                 else if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
                 return;
             }
@@ -296,7 +281,7 @@ namespace UnityEngine
 
         internal static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        internal static Object Clone(Object original)
         {
             var sourceGo = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>();
@@ -307,9 +292,6 @@ namespace UnityEngine
                 copy.gameObject.name = sourceGo.name + "(Clone)";
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component) Serialization.CopyFields(pair.Key, pair.Value, map);
-                if (parent != null) copy.SetParent(parent, false);
-                if (position.HasValue) copy.position = position.Value;
-                if (rotation.HasValue) copy.rotation = rotation.Value;
                 return (Object)map[original];
             }
             finally { EndDefer(); }

@@ -43,7 +43,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
         public float mass = 1f;
         public Vector3 velocity;
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -59,9 +59,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct LayerMask
@@ -69,13 +66,8 @@ namespace UnityEngine
         static readonly string[] names = new string[32];
         static LayerMask() { names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI"; }
 
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
         public static void DeclareLayer(int layer, string name) { names[layer] = name; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return names[layer] ?? ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -160,28 +152,20 @@ namespace UnityEngine
             dist += extra;
         }
 
-        static bool Cast(Ray ray, float radius, Shape s, out float t, out Vector3 normal)
+        static bool Cast(Ray ray, float radius, Shape s, out float t)
         {
             Vector3 o = ray.origin, d = ray.direction;
-            normal = Vector3.zero;
             if (s.sphere)
             {
                 var r = s.r + radius;
                 var oc = o - s.c;
                 float b = Vector3.Dot(oc, d), cc = Vector3.Dot(oc, oc) - r * r, disc = b * b - cc;
                 t = -b - (float)Math.Sqrt(Math.Max(disc, 0f));
-                if (cc <= 0f || disc < 0f || t < 0f) return false;
-                normal = (o + d * t - s.c) / r;
-                return true;
+                return cc > 0f && disc >= 0f && t >= 0f;
             }
             var box = s.box;
             box.Expand(2f * radius);
-            if (!box.IntersectRay(ray, out t) || box.Contains(o)) return false;
-            float[] p = A(o + d * t - box.center), e = A(box.extents), away = new float[3];
-            for (int i = 0; i < 3; i++) away[i] = Math.Abs(e[i] - Math.Abs(p[i]));
-            int k = Array.IndexOf(away, away.Min());
-            normal = Axis(k, A(d)[k] > 0f ? -1f : 1f);
-            return true;
+            return box.IntersectRay(ray, out t) && !box.Contains(o);
         }
 
         static bool Cast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q)
@@ -190,9 +174,8 @@ namespace UnityEngine
             foreach (var c in Colliders(layerMask, q))
             {
                 float t;
-                Vector3 n;
-                if (Cast(ray, radius, Of(c), out t, out n) && t <= maxDistance && t < hitInfo.distance)
-                    hitInfo = new RaycastHit { collider = c, distance = t, normal = n, point = ray.GetPoint(t) - n * radius };
+                if (Cast(ray, radius, Of(c), out t) && t <= maxDistance && t < hitInfo.distance)
+                    hitInfo = new RaycastHit { collider = c, distance = t };
             }
             return hitInfo.collider != null;
         }

@@ -79,7 +79,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Renderer : Component
@@ -100,7 +99,7 @@ namespace UnityEngine
         }
 
         public Material sharedMaterial { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { sharedMaterials = new[] { value }; instanced = false; } }
-        public Material material { get { return materials.FirstOrDefault(); } set { sharedMaterial = value; instanced = true; } }
+        public Material material { get { return materials.FirstOrDefault(); } }
         public Material[] materials
         {
             get
@@ -169,17 +168,12 @@ namespace UnityEngine
         public static void SetGlobalMatrix(string name, Matrix4x4 value) { globals[name] = value; }
         static T Get<T>(string name) { object v; return globals.TryGetValue(name, out v) ? (T)v : default(T); }
         public static float GetGlobalFloat(string name) { return Get<float>(name); }
-        public static Color GetGlobalColor(string name) { return Get<Color>(name); }
-        public static Vector4 GetGlobalVector(string name) { return Get<Vector4>(name); }
-        public static Texture GetGlobalTexture(string name) { return Get<Texture>(name); }
-        public static Matrix4x4 GetGlobalMatrix(string name) { return Get<Matrix4x4>(name); }
     }
 
     public struct BoundingSphere
     {
         public Vector3 position;
         public float radius;
-        public BoundingSphere(Vector3 pos, float rad) { position = pos; radius = rad; }
     }
 
     public struct CullingGroupEvent
@@ -199,7 +193,6 @@ namespace UnityEngine
         public Camera targetCamera;
         BoundingSphere[] spheres = new BoundingSphere[0];
         bool[] visible = new bool[0];
-        int count;
 
         public CullingGroup() { Rendering.groups.Add(this); }
         public void Dispose() { Rendering.groups.Remove(this); }
@@ -208,15 +201,13 @@ namespace UnityEngine
         {
             spheres = array;
             visible = new bool[array.Length];
-            count = array.Length;
         }
-        public void SetBoundingSphereCount(int count) { this.count = count; }
 
         internal void Step()
         {
             if (targetCamera == null) return;
             var planes = GeometryUtility.CalculateFrustumPlanes(targetCamera);
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < spheres.Length; i++)
             {
                 var now = GeometryUtility.TestPlanesSphere(planes, spheres[i]);
                 if (now == visible[i]) continue;
@@ -259,7 +250,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1920, height = 1080;
+        public static int height = 1080;
     }
 
     public static class SystemInfo

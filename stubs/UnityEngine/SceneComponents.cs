@@ -1,5 +1,4 @@
-// Stand-in for Unity's Terrain, Animator, Animation, AudioSource, ParticleSystem and TextMesh: a flat terrain, the rest hold what is set.
-using System.Collections.Generic;
+// Stand-in for Unity's Terrain, Animator, Animation, AudioSource, ParticleSystem and TextMesh: a flat terrain, the rest keep only the state that is read.
 using System.Linq;
 
 namespace UnityEngine
@@ -20,32 +19,25 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        internal string state;
-        internal float normalizedTime;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { state = stateName; this.normalizedTime = normalizedTime; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
+        public void SetFloat(string name, float value) { }
     }
 
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { return isPlaying = true; }
+        public bool Play() { return true; }
     }
 
     public class AudioSource : Behaviour
     {
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class TextMesh : Component

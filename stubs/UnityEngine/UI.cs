@@ -22,15 +22,12 @@ namespace UnityEngine.UI
 {
     public interface ILayoutElement
     {
-        void CalculateLayoutInputHorizontal();
-        void CalculateLayoutInputVertical();
         float minWidth { get; }
         float preferredWidth { get; }
         float flexibleWidth { get; }
         float minHeight { get; }
         float preferredHeight { get; }
         float flexibleHeight { get; }
-        int layoutPriority { get; }
     }
 
     public class Text : UIBehaviour
@@ -44,7 +41,7 @@ namespace UnityEngine.UI
     public class Image : UIBehaviour
     {
         [SerializeField] float m_FillAmount = 1f;
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public float fillAmount { set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class Selectable : UIBehaviour
@@ -90,7 +87,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
 
@@ -105,8 +101,6 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement
     {
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
         public abstract float minWidth { get; }
         public abstract float preferredWidth { get; }
         public abstract float flexibleWidth { get; }

@@ -14,9 +14,9 @@ namespace UnityEngine
         public static readonly List<string> Logs = new List<string>();
         public static bool QuitRequested { get; internal set; }
         static bool quitSent;
-        public static bool IsEditor { get { return Application.isEditor; } set { Application.isEditor = value; } }
-        public static bool IsDebugBuild { get { return Debug.isDebugBuild; } set { Debug.isDebugBuild = value; } }
-        public static string DataPath { get { return Application.dataPath; } set { Application.dataPath = value; } }
+        public static bool IsEditor { set { Application.isEditor = value; } }
+        public static bool IsDebugBuild { set { Debug.isDebugBuild = value; } }
+        public static string DataPath { set { Application.dataPath = value; } }
         public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; PlayerPrefs.Forget(); } }
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         static readonly HashSet<string> captions = new HashSet<string>();
