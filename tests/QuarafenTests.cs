@@ -46,7 +46,7 @@ public class QuarafenTests : IDisposable
         for (int i = 0; i < seconds * 30 && !done(); i++)
         {
             UnityHost.Frame();
-            Thread.Sleep(5);
+            Thread.Sleep(10);
         }
         return done();
     }
