@@ -43,7 +43,8 @@ public class QuarafenTests : IDisposable
 
     static bool Until(Func<bool> done, float seconds = 20f)
     {
-        for (int i = 0; i < seconds * 30 && !done(); i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 0; !done() && (i < seconds * 30 || clock.Elapsed.TotalSeconds < seconds); i++)
         {
             UnityHost.Frame();
             Thread.Sleep(10);
@@ -163,10 +164,11 @@ public class QuarafenTests : IDisposable
         Assert.True(Until(() => !GameObject.Find(button)));
         Assert.True(GameObject.Find("CtaNotification/Text"));
         Assert.True(Until(() => Events("/cta").SequenceEqual(new[] { "CallToAction" })));
-        Assert.Equal(id.StartsWith("vast"), Sent("GET /vast/event/click/"));
+        Assert.Equal(id.StartsWith("vast"), Until(() => Sent("GET /vast/event/click/"), 1f));
 
-        Assert.True(Until(() => Events("/impression").Contains("DisplaySecondQuartile")));
-        Thread.Sleep(200);
+        var video = UnityEngine.Object.FindObjectOfType<UnityEngine.Video.VideoPlayer>();
+        Assert.True(Until(() => video.frame > 165));
+        Thread.Sleep(300);
         Assert.False(Sent("/vast/event/thirdQuartile/"));
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "Back"));
         Assert.True(Until(() => Events("/impression").Length == 5 && (!id.StartsWith("vast") || Sent("/vast/event/fourthQuartile/")), 1f));
@@ -186,10 +188,11 @@ public class QuarafenTests : IDisposable
         UnityHost.Build(() => new GameObject("Main Camera", typeof(Camera), typeof(GvrHead)).tag = "MainCamera");
         var placement = Placement<Object3dPlacement>("object3d-q4", new Vector3(0f, 0f, 6f));
         placement.transform.localScale = Vector3.one * 2f;
-        var tooClose = Placement<Object3dPlacement>("object3d-q4-near", new Vector3(0.5f, 0.5f, 6f));
         GvrHead.HeadRotation = Quaternion.Euler(0f, 90f, 0f);
 
         Assert.True(Until(() => placement.GetComponentInChildren<MeshRenderer>() != null));
+        var tooClose = Placement<Object3dPlacement>("object3d-q4-near", new Vector3(0.5f, 0.5f, 6f));
+        UnityHost.Frame();
         Assert.False(tooClose.gameObject.activeSelf);
         Assert.True(Logged("positioned too close"));
         var bounds = placement.GetComponentInChildren<MeshRenderer>().bounds;

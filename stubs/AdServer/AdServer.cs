@@ -81,7 +81,7 @@ public class AdServer
             {
                 return;
             }
-            ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            new Thread(() => Answer(context)) { IsBackground = true }.Start();
         }
     }
 
