@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -23,14 +22,7 @@ public class SchedulerTests
         Object.DestroyImmediate(new GameObject().AddComponent<Scheduler>().gameObject);
     }
 
-    internal static void Set(object o, string field, object value)
-    {
-        for (var t = o.GetType(); ; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-    }
+    static void Set(object o, string field, object value) { DebugMenuTests.Set(o, field, value); }
 
     internal static Scheduler NewScheduler(float budget = 5f, PriorityBalancer balancer = null, Transform target = null)
     {
