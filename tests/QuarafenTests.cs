@@ -171,14 +171,14 @@ public class QuarafenTests : IDisposable
         Thread.Sleep(300);
         Assert.False(Sent("/vast/event/thirdQuartile/"));
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "Back"));
-        Assert.True(Until(() => Events("/impression").Length == 5 && (!id.StartsWith("vast") || Sent("/vast/event/fourthQuartile/")), 1f));
+        Assert.True(Until(() => Events("/impression").Length == 5 && (!id.StartsWith("vast") || Sent("/vast/event/fourthQuartile/") && Sent("/vast/event/complete/")), 1f));
         Assert.Equal(new[] { "Impression", "DisplayFirstQuartile", "DisplaySecondQuartile", "DisplayThirdQuartile", "DisplayFourthQuartile" }, Events("/impression"));
         Assert.False(File.Exists(file));
         if (id.StartsWith("vast"))
         {
             var pings = server.Requests.Select(r => Regex.Match(r, "^GET /vast/(event/)?(\\w+)").Groups[2].Value).Where(p => p != "").ToList();
             Assert.Equal(new[] { "wrapper", "inline" }, pings.Take(2));
-            Assert.True(pings.IndexOf("firstQuartile") < pings.IndexOf("thirdQuartile") && pings.IndexOf("thirdQuartile") < pings.IndexOf("fourthQuartile"));
+            Assert.True(pings.IndexOf("firstQuartile") < pings.IndexOf("midpoint") && pings.IndexOf("midpoint") < pings.IndexOf("thirdQuartile") && pings.IndexOf("thirdQuartile") < pings.IndexOf("fourthQuartile"));
         }
     }
 

@@ -159,7 +159,7 @@ namespace Quarafen.Internal
 			// Handle Vast events
 			if (playOperationInfo.adUnit.info.vastAdData != null)
 			{
-				RemoteConnectionManager.SubmitVastEvent(new VastSecondQuartileEvent(playOperationInfo.adUnit.info.vastAdData));
+				RemoteConnectionManager.SubmitVastEvent(new VastMidPointEvent(playOperationInfo.adUnit.info.vastAdData));
 			}
 		}
 
@@ -188,6 +188,7 @@ namespace Quarafen.Internal
 			if (playOperationInfo.adUnit.info.vastAdData != null)
 			{
 				RemoteConnectionManager.SubmitVastEvent(new VastFourthQuartileEvent(playOperationInfo.adUnit.info.vastAdData));
+				RemoteConnectionManager.SubmitVastEvent(new VastCompleteEvent(playOperationInfo.adUnit.info.vastAdData));
 			}
 
 			UninitializeVideo();
