@@ -10,11 +10,12 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Usage = "usage: wait S | look YAW PITCH | key NAME | button app|click | press NAME | show | quit";
+    const string Usage = "usage: wait S | look YAW PITCH | key NAME [S] | button app|click [S] | press NAME | show | quit";
 
     public static void Main(string[] args)
     {
         UnityHost.Reset();
+        UnityHost.PersistentDataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersistentData");
         UnityHost.DataPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src"));
         int seed = Array.IndexOf(args, "--seed");
         if (seed >= 0) UnityEngine.Random.InitState(int.Parse(args[seed + 1]));
@@ -45,9 +46,11 @@ public static class Program
                 case "look": GvrHead.HeadRotation = Quaternion.Euler(-Number(w[2]), Number(w[1]), 0f); return true;
                 case "key":
                     if (!Enum.TryParse(w[1], out key)) return false;
+                    if (w.Length > 2) return Held(Number(w[2]), held => UnityHost.Hold(key, held));
                     UnityHost.Press(key);
                     break;
                 case "button":
+                    if (w[1] == "click" && w.Length > 2) return Held(Number(w[2]), held => GvrController.ClickButton = held);
                     if (w[1] == "app") GvrController.PressAppButton();
                     else if (w[1] == "click") GvrController.ClickButton = true;
                     else return false;
@@ -60,6 +63,14 @@ public static class Program
         catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { return false; }
         UnityHost.Frame();
         GvrController.ClickButton = false;
+        return true;
+    }
+
+    static bool Held(float seconds, Action<bool> hold)
+    {
+        hold(true);
+        Wait(seconds);
+        hold(false);
         return true;
     }
 

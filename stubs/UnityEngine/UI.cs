@@ -47,6 +47,16 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
+
+        internal bool Press()
+        {
+            if (!isActiveAndEnabled || !interactable) return false;
+            try { Click(); }
+            catch (Exception e) { Debug.LogException(e); }
+            return true;
+        }
+
+        internal virtual void Click() { }
     }
 
     public class Button : Selectable
@@ -54,13 +64,7 @@ namespace UnityEngine.UI
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        internal bool Press()
-        {
-            if (!isActiveAndEnabled || !interactable) return false;
-            try { onClick.Invoke(); }
-            catch (Exception e) { Debug.LogException(e); }
-            return true;
-        }
+        internal override void Click() { onClick.Invoke(); }
     }
 
     public class Toggle : Selectable
@@ -68,6 +72,8 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;
+
+        internal override void Click() { isOn = !isOn; }
 
         public bool isOn
         {

@@ -66,8 +66,9 @@ namespace UnityEngine
 
         public static bool Press(string name)
         {
-            var button = Engine.objects.Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
-            if (button != null) return button.Press();
+            var control = Engine.objects.Where(g => g.activeInHierarchy && (g.name == name || g.GetComponentInChildren<Text>()?.text == name))
+                .Select(g => g.GetComponent<Selectable>()).FirstOrDefault(s => s is Button || s is Toggle);
+            if (control != null) return control.Press();
             captions.Add(name);
             return false;
         }
