@@ -2,7 +2,7 @@
  * Pooled fish that takes a random size each time it is initialised and starts its swim animation
  * at a random phase. When a collider whose rigidbody carries an XPlayer enters its trigger in
  * Predator mode, it leaves a corpse with its own pose and size, hands itself back through
- * SpawnController.Kill and tells the player. In any other mode it only makes its AI flee.
+ * SpawnController.Kill and tells the player. In any other mode it makes its AI flee and tells the player.
  */
 using UnityEngine;
 using UnityEngine.Analytics;

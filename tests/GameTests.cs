@@ -170,7 +170,7 @@ public class GameTests
         UnityHost.Frame();
         Assert.True(Platform.IsPurchasingReady());
         Assert.False(GameManager.IsCavernsUnlocked);
-        UnityHost.Press("UnlockFreeMode");
+        Platform.UnlockCaverns("Caverns");
         UnityHost.Frame();
         Assert.Equal(1, Logged("Analytics: IAP:Buy {productId=caverns_unlock}"));
         Assert.Equal(1, Logged("OnPurchaseFailed: FAIL. Product: 'caverns_unlock', PurchaseFailureReason: PurchasingUnavailable"));
