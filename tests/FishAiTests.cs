@@ -95,15 +95,25 @@ public class FishAiTests
     {
         var starts = new[] { Far, Far + new Vector3(0, 0, 200), Far + new Vector3(0, 0, 400) };
         BaseFishAI[] fish = null;
+        SpawnController spawner = null;
         UnityHost.Build(() =>
         {
             World();
             fish = starts.Select(p => Fish(p)).ToArray();
             fish[0].SetSeed(7);
-            fish[1].SetSeed(7);
             fish[2].SetSeed(8);
+            var template = fish[1].gameObject.AddComponent<XFish>();
+            template.minScale = template.maxScale = 1f;
+            UnityHost.AsPrefab(template.gameObject);
+            spawner = new GameObject("Spawner").AddComponent<SpawnController>();
+            spawner.config = ScriptableObject.CreateInstance<SpawnConfig>();
+            spawner.config.spawnables = new[] { new SpawnInfo { templates = new Poolable[] { template } } };
+            spawner.player = spawner.transform;
+            spawner.transform.position = starts[1];
+            spawner.Objects.Add(new SpawnController.ObjectInfo { pos = starts[1], packId = 7 });
         });
         UnityHost.Run(5f);
+        fish[1] = spawner.Objects[0].obj.GetComponent<BaseFishAI>();
         var moves = fish.Select((f, i) => f.transform.position - starts[i]).ToArray();
         Assert.True(moves[0].magnitude > 3f);
         Assert.True(Vector3.Distance(moves[0], moves[1]) < 0.3f, moves[0] + " vs " + moves[1]);

@@ -48,9 +48,16 @@ public class GameTests
         UnityHost.Run(1.5f);
         Assert.True(move.Moving);
         Assert.InRange(xp.HealthSlider.value, 138f, 139.9f);
-        UnityHost.Run(400f);
+        while (!xp.GameOverPanel.gameObject.activeSelf && Time.time < 400f) UnityHost.Frame();
         int eaten = Logged("Analytics: Game:Eat");
         Assert.InRange(eaten, 1, 6);
+        float diesAt = 1f + (XPlayer.MaxHealth + eaten * xp.EatHealth) / xp.DieSpeed;
+        Assert.InRange(Time.time, diesAt, diesAt + 0.1f);
+        var rules = new Score();
+        for (int i = 0; i < eaten; i++) rules.Correct();
+        Assert.Equal(rules.Value, xp.Score.Value);
+        Assert.Equal(eaten * xp.scorePerFish, xp.ScoreInt);
+        Assert.Contains("Analytics: Score {Score=" + xp.Score.Value + ", High=1000}", UnityHost.Logs);
         Assert.Equal(eaten, SpawnController.Instance.Objects.Count(o => o.isDead));
         Assert.Equal(eaten, Object.FindObjectsOfType<Corpse>().Length);
         Assert.False(move.Moving);
@@ -141,16 +148,29 @@ public class GameTests
         Assert.True(move.Moving && !SimpleMenu.Instance.gameObject.activeSelf);
         Assert.Equal("GameScene", Scene);
 
-        var from = move.transform.position;
-        UnityHost.Frame();
-        float step = Vector3.Distance(from, move.transform.position);
+        float Step()
+        {
+            var from = move.transform.position;
+            UnityHost.Frame();
+            return Vector3.Distance(from, move.transform.position);
+        }
+        float step = Step();
         Assert.Equal(move.Speed * UnityHost.FrameTime, step, 4);
-        UnityHost.Hold(KeyCode.LeftShift, true);
-        xp.GameOverPanel.GetComponent<IngameMenu>().BoostSpeed();
-        from = move.transform.position;
+        xp.DieSpeed = 5000f;
         UnityHost.Frame();
-        Assert.Equal(2f * move.SpeedBonusMul * step, Vector3.Distance(from, move.transform.position), 4);
+        UnityHost.Press("BoostSpeed");
+        UnityHost.Press("StartButton");
         Assert.True(xp.FastShark.activeSelf);
+        UnityHost.Hold(KeyCode.LeftShift, true);
+        xp.DieSpeed = 1f;
+        Assert.Equal(2f * move.SpeedBonusMul * step, Step(), 4);
+        xp.DieSpeed = 5000f;
+        UnityHost.Frame();
+        Assert.False(xp.FastShark.activeSelf);
+        UnityHost.Hold(KeyCode.LeftShift, false);
+        xp.DieSpeed = 1f;
+        UnityHost.Press("StartButton");
+        Assert.Equal(step, Step(), 4);
     }
 
     class PaidStore : IStoreController, IExtensionProvider
@@ -224,9 +244,14 @@ public class GameTests
         Assert.Null(GvrPointerManager.Pointer);
         UnityHost.Run(40f);
         Assert.True(popup.gameObject.activeSelf);
+        GameManager.UnlockCemetery("test");
+        UnityHost.Press("Cemetery");
+        UnityHost.Frame();
+        Assert.Equal("Cemetery", Scene);
+        Assert.Equal(GameMode.Free, GameManager.Mode);
+        UnityHost.Run(41f);
         UnityHost.Press("Caverns");
         UnityHost.Frame();
         Assert.Equal("Caverns", Scene);
-        Assert.Equal(GameMode.Free, GameManager.Mode);
     }
 }

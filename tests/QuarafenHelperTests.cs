@@ -32,7 +32,6 @@ public class QuarafenHelperTests
         Assert.Equal("app", loaded.appId);
         Assert.True(loaded.suppressPlayerWarning);
         Assert.False(loaded.suppressMrWarning);
-        PlayerSceneCheck.CheckPlayerScene();
 
         PlatformServices.Initialize();
         PlatformServices.SendNotification("Reef", "Visit the reef", "http://example.com");

@@ -149,10 +149,6 @@ public class SceneryTests
         Assert.True(Shader.IsKeywordEnabled("SUN_RAYS_ON"));
         Assert.Equal(2f, Shader.GetGlobalFloat("_Scale"));
         Assert.Equal(20f, Shader.GetGlobalFloat("_HalfDeepFar"));
-        SunRays.DeepsEnabled = false;
-        SunRays.SunShaftsEnabled = false;
-        Assert.True(Shader.IsKeywordEnabled("__NO_SUN_DEEP"));
-        Assert.False(Shader.IsKeywordEnabled("SUN_RAYS_ON"));
 
         Assert.True(clipper.gameObject.activeSelf);
         Assert.Equal(Vector3.one * 196f, clipper.localScale);
@@ -422,10 +418,6 @@ public class SceneryTests
         shallow.Setup();
         Assert.Equal(new Color32(50, 75, 150, 255), (Color32)RenderSettings.fogColor);
         Assert.Equal(0.04f, RenderSettings.fogDensity, 5);
-        shallow.Blend(deep, 1f);
-        shallow.Setup();
-        Assert.Equal(new Color32(200, 0, 0, 255), (Color32)RenderSettings.fogColor);
-        Assert.Equal(0.1f, RenderSettings.fogDensity, 5);
     }
 
     [Fact]

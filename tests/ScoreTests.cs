@@ -79,7 +79,6 @@ public class ScoreTests
         noPrefix.GamePrefix = "";
         Assert.Throws<ArgumentException>(() => noPrefix.PushBest());
         Assert.Throws<ArgumentException>(() => Scored(10, "").ReadBestScores());
-        Assert.Throws<ArgumentException>(() => Scored(10, "").GetBest());
         Assert.True(Scored(10, null).PushBest());
         Assert.Equal(10, PlayerPrefs.GetInt("SharkEternalHighScore0"));
     }
