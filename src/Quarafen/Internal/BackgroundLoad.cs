@@ -89,18 +89,14 @@ namespace Quarafen.Internal
         {
             //https on some iOS builds cause file async to fail find all files
             //this fix seems to fixes the dns resolution failure of http to https
+            ServicePointManager.ServerCertificateValidationCallback -= MyRemoteCertificateValidationCallback;
             ServicePointManager.ServerCertificateValidationCallback += MyRemoteCertificateValidationCallback;
         
             try
             {
-                //https will fail to download
                 if(url.IndexOf("http") == -1)
                 {
                     url = "http://" + url;
-                }
-                else if(url.IndexOf("https") != -1)
-                {
-                    url = url.Replace("https", "http");
                 }
 
                 Uri requestUri = new Uri(url);
@@ -112,6 +108,9 @@ namespace Quarafen.Internal
                 while (_client.IsBusy) { }
 
                 _client.Dispose();
+            }
+            catch (ThreadAbortException)
+            {
             }
             catch (Exception ex)
             {
@@ -131,7 +130,7 @@ namespace Quarafen.Internal
         void HandleFileDownloadComplete(object sender, DownloadDataCompletedEventArgs args)
         {
                 
-            if(args.Result != null)
+            if(args.Error == null)
             {
                 QuarafenLogger.LogDebug("Ad download completed: " + args.Result.Length + " bytes loaded");
             }
@@ -147,6 +146,8 @@ namespace Quarafen.Internal
                     }
                 }
                 QuarafenLogger.LogError(completeErrorLog);
+                _client.DownloadProgressChanged -= HandleProgressChanged;
+                _client.DownloadDataCompleted -= HandleFileDownloadComplete;
                 _errorCallback();
                 return;
             }
@@ -168,7 +169,10 @@ namespace Quarafen.Internal
             _client.DownloadProgressChanged -= HandleProgressChanged;
             _client.DownloadDataCompleted -= HandleFileDownloadComplete;
 
-            _completeCallback(dataPath);
+            if(dataPath != null)
+            {
+                _completeCallback(dataPath);
+            }
         }
         public bool MyRemoteCertificateValidationCallback(System.Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)   
         {   
@@ -184,7 +188,7 @@ namespace Quarafen.Internal
                     chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;            
                     chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;            
                     chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan (0, 1, 0);            
-                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;            
+                    chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;            
                     bool chainIsValid = chain.Build ((X509Certificate2)certificate);   
                     if (!chainIsValid) {                
                         isOk = false;            

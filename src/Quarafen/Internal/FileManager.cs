@@ -41,6 +41,7 @@ namespace Quarafen.Internal
 			catch (Exception exception)
 			{
 				QuarafenLogger.LogError("Error writing ad to file: " + exception.Message);
+				errorCallback();
 				return null;
 			}
 		}
