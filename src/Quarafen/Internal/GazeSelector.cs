@@ -15,14 +15,14 @@ namespace Quarafen.Internal {
 				currentlySelectedGo = hit.collider.gameObject;
 				if (currentlySelectedGo != temp) {
 					currentlySelectedButton = hit.collider.gameObject.GetComponent<CtaButton>();
-					currentlySelectedButton.OnLookAt();
+					if (currentlySelectedButton != null) currentlySelectedButton.OnLookAt();
 				}
 			} else {
 				currentlySelectedGo = null;
 				currentlySelectedButton = null;
 			}
 
-			if (temp != null && temp != currentlySelectedGo) {
+			if (otherTemp != null && temp != currentlySelectedGo) {
 				otherTemp.OnLookAway();
 			}
 		}

@@ -114,7 +114,7 @@ namespace Quarafen.Internal
 				{
 					RemoteConnectionManager.SubmitVastEvent(new VastErrorEvent(playOperationInfo.adUnit.info.vastAdData));
 				}
-
+				UninitializeVideo();
 			}
 
 		}
@@ -203,6 +203,13 @@ namespace Quarafen.Internal
 
 		public void UninitializeVideo()
 		{
+			MoviePlayer.OnVideoStarted -= HandleVideoStarted;
+			MoviePlayer.OnVideoCompleted -= HandleVideoCompleted;
+			MoviePlayer.OnFirstQuarterCompleted -= HandleFirstQuarterCompleted;
+			MoviePlayer.OnSecondQuarterCompleted -= HandleSecondQuarterCompleted;
+			MoviePlayer.OnThirdQuarterCompleted -= HandleThirdQuarterCompleted;
+			MoviePlayer.OnVideoError -= HandleVideoError;
+
 			// Unregister ad unit
 			AdManager.UnregisterInterstitialAdUnit(playOperationInfo.adUnit);
 

@@ -31,7 +31,7 @@ namespace Quarafen.Internal
 			set
 			{
 				if (value < 1 || value > 4)
-					QuarafenLogger.LogException("Invalid number of quarters displayed: " + quartersCompleted);
+					QuarafenLogger.LogException("Invalid number of quarters displayed: " + value);
 
 				_quartersCompleted = value;
 				switch (quartersCompleted)
@@ -99,13 +99,12 @@ namespace Quarafen.Internal
 			switch (streamMode)
 			{
 				case InternalStreamMode.Disabled:
-					videoPlayer.source = VideoSource.VideoClip;
+					videoPlayer.source = VideoSource.Url;
 					videoPlayer.url = "file:///" + mediaFullPath;
 					break;
 				case InternalStreamMode.Enabled:
 					break;
 				case InternalStreamMode.Forced:
-					videoPlayer = gameObject.AddComponent<VideoPlayer>();
 					videoPlayer.source = VideoSource.Url;
 					videoPlayer.url = mediaFullPath;
 					break;
@@ -114,7 +113,10 @@ namespace Quarafen.Internal
 					break;
 			}
 
+			videoPlayer.Prepare();
 			yield return null;
+			while (!videoPlayer.isPrepared && !errorDetected)
+				yield return null;
 
 			if (!errorDetected)
 			{
@@ -157,6 +159,7 @@ namespace Quarafen.Internal
 		}
 		
 		public void StopVideo() {
+			hasInitialized = false;
 			mediaRenderer.sharedMaterial.color = Color.black;
 			videoPlayer.Stop();
 			
