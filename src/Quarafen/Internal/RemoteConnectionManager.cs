@@ -121,6 +121,7 @@ namespace Quarafen.Internal {
 
 		public void TerminateAllConnections() {
 			StopAllCoroutines();
+			loadFromCacheCoroutine = null;
 		}
 
 		private IEnumerator StartPrefabAcquisition(Object3dAdUnit adUnit, string url, DownloadHandler callback) {
@@ -150,6 +151,7 @@ namespace Quarafen.Internal {
 				if (!string.IsNullOrEmpty(www.error)) {
 					QuarafenLogger.LogWarning("Error while downloading: " + www.error);
 					loadFromCacheCoroutine = null;
+					callback(null);
 					yield break;
 				}
 
@@ -160,7 +162,10 @@ namespace Quarafen.Internal {
 				cachedAssets[urlMd5] = request.asset as GameObject;
 				if (cachedAssets[urlMd5] == null) {
 					prefab = null;
+					bundle.Unload(false);
+					www.Dispose();
 					loadFromCacheCoroutine = null;
+					callback(prefab);
 					yield break;
 				} else {
 					prefab = cachedAssets[urlMd5];
@@ -216,8 +221,9 @@ namespace Quarafen.Internal {
 
 			int status = 500;
 			if (!www.isDone) {
-				QuarafenLogger.LogInfo("Request timed out, retrying...");
-				StartCoroutine(SendWebRequest(url, headers, postJson, successCallback, errorCallback, origin));
+				QuarafenLogger.LogInfo("Request timed out.");
+				www.Dispose();
+				if (errorCallback != null) errorCallback(new RemoteResponseData(status, "Request timed out", null, null), origin);
 				yield break;
 			} else {
 				try {
@@ -230,6 +236,7 @@ namespace Quarafen.Internal {
 			}
 
 			RemoteResponseData response = new RemoteResponseData(status, www.error, www.text, www.bytes);
+			www.Dispose();
 			if (status == 200) {
 				if (successCallback != null) successCallback(response, origin);
 			} else {
@@ -286,9 +293,9 @@ namespace Quarafen.Internal {
 		// Response data processors - configuration
 		private static void ProcessConfigurationData(RemoteResponseData response, RemoteOriginData origin) {
 			QuarafenLogger.LogDeveloper("Configuration loaded: " + response.text);
-			string rawJson = QuarafenUtils.ConvertDashToCamelCase(response.text);
-			Config config = JsonUtility.FromJson<Config>(rawJson);
 			try {
+				string rawJson = QuarafenUtils.ConvertDashToCamelCase(response.text);
+				Config config = JsonUtility.FromJson<Config>(rawJson);
 				if (!config.active) {
 					QuarafenLogger.LogWarning("This app has been disabled. Please contact Quarafen customer service to re-enable this app.");
 					AdManager.Instance.SetState(AdManager.AdManagerState.FatalError);
@@ -429,6 +436,7 @@ namespace Quarafen.Internal {
 
 		private static void HandleVastRequestError(RemoteResponseData response, RemoteOriginData origin) {
 			QuarafenLogger.LogError("Error request vast data - " + response.ToString());
+			AdManager.HandleAdUnitFailure(origin.adUnitInfo.placementId);
 		}
 
 		private string GetStatus(string statusHeader) {
