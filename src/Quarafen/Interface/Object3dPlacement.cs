@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using Quarafen.Interface;
 using Quarafen.Internal;
 
@@ -171,14 +172,14 @@ namespace Quarafen.Interface
             Bounds bounds =  new Bounds();
 
             bounds = new Bounds();
-            foreach(MeshRenderer mr in renderers)
+            foreach(MeshRenderer mr in renderers.OfType<MeshRenderer>())
             {
 
                 GameObject meshObject = mr.gameObject;
                 var meshFilter = meshObject.GetComponent<MeshFilter>();
-                if(meshFilter.sharedMesh == null)
+                if(meshFilter == null || meshFilter.sharedMesh == null)
                 {
-                    QuarafenLogger.LogError(string.Format("[{0}] has null sharedMesh for gameObject [{1}]", adUnit.Prefab.name, meshFilter.gameObject.name));
+                    QuarafenLogger.LogError(string.Format("[{0}] has null sharedMesh for gameObject [{1}]", adUnit.Prefab.name, meshObject.name));
                     continue;
                 }
 

@@ -53,6 +53,11 @@ namespace Quarafen.Interface
             AdManager.Instance.StateChanged += HandleAdManagerStateChange;
         }
 
+        void OnDestroy()
+        {
+            AdManager.Instance.StateChanged -= HandleAdManagerStateChange;
+        }
+
         protected void DeactivatePlacement()
         {
             gameObject.SetActive(false);

@@ -497,7 +497,7 @@ namespace Quarafen.Internal
 			if(Instance.activeVideoPlayer != null)
 			{
 				QuarafenLogger.LogException("Video player already existed, replacing...");
-				UnityEngine.Object.Destroy(Instance.activeVideoPlayer);
+				UnityEngine.Object.Destroy(Instance.activeVideoPlayer.gameObject);
 			}
 
 			GameObject videoPlayerGo = new GameObject();
@@ -542,7 +542,7 @@ namespace Quarafen.Internal
 
 			// The reference is cleared so later checks, such as in CreatePersistentVideoPlayer,
 			// see no player.
-			UnityEngine.Object.Destroy(Instance.activeVideoPlayer);
+			UnityEngine.Object.Destroy(Instance.activeVideoPlayer.gameObject);
 			Instance.activeVideoPlayer = null;
 		}
 

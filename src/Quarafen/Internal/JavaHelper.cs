@@ -93,9 +93,15 @@ namespace Quarafen.Internal
             AndroidJavaObject inputStream = new AndroidJavaObject("java.io.FileInputStream",path);
             AndroidJavaObject fileDescriptor = inputStream.Call<AndroidJavaObject>("getFD");
  
-            mediaPlayer.Call("reset");
-            mediaPlayer.Call("setDataSource",fileDescriptor);
-            inputStream.Call("close");
+            try
+            {
+                mediaPlayer.Call("reset");
+                mediaPlayer.Call("setDataSource",fileDescriptor);
+            }
+            finally
+            {
+                inputStream.Call("close");
+            }
         }
 
         private static AndroidJavaObject getMediaPathFromContentUri(AndroidJavaObject context, AndroidJavaObject contentUri)
@@ -109,11 +115,16 @@ namespace Quarafen.Internal
             arrayClass.CallStatic("set",filePathColumn,0,mediaStore);
             AndroidJavaObject contentResolver = context.Call<AndroidJavaObject>("getContentResolver");
             AndroidJavaObject cursor = contentResolver.Call<AndroidJavaObject>("query", contentUri, filePathColumn, null, null, null);
-            cursor.Call("moveToFirst");
-            AndroidJavaObject columnIndex = cursor.Call<AndroidJavaObject>("getColumnIndexOrThrow", mediaStore);
-            AndroidJavaObject newMediaPath = cursor.Call<AndroidJavaObject>("getString", columnIndex);
-            cursor.Call("close");
-            return newMediaPath;
+            try
+            {
+                cursor.Call("moveToFirst");
+                int columnIndex = cursor.Call<int>("getColumnIndexOrThrow", mediaStore);
+                return cursor.Call<AndroidJavaObject>("getString", columnIndex);
+            }
+            finally
+            {
+                cursor.Call("close");
+            }
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Quarafen.Internal
 			foreach (Renderer r in renderers)
 			{
 				float rendererDiameter = Mathf.Max(r.bounds.size.x, r.bounds.size.y);
-				rendererDiameter = Mathf.Max(rendererDiameter, unfilledCollider.bounds.size.z);
+				rendererDiameter = Mathf.Max(rendererDiameter, r.bounds.size.z);
 				if (rendererDiameter > largestRendererDiameter)
 				{
 					largestRendererDiameter = rendererDiameter;
