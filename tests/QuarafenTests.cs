@@ -103,11 +103,14 @@ public class QuarafenTests : IDisposable
     [InlineData("key", "inactive-app", "This app has been disabled", AdManager.AdManagerState.FatalError)]
     [InlineData("key", "unknown-app", "App not found", AdManager.AdManagerState.FatalError)]
     [InlineData("key", "unreachable", "Unable to resolve host", AdManager.AdManagerState.FatalError)]
+    [InlineData("key", "silent", "Unable to resolve host", AdManager.AdManagerState.FatalError)]
     public void Q1_StartUpStopsOnMissingKeysAndWhenTheAppIsNotServed(string apiKey, string appId, string message, AdManager.AdManagerState state)
     {
         UnityHost.DataPath = UnityHost.PersistentDataPath;
         new UserConfiguration { apiKey = apiKey, appId = appId }.Save();
         if (appId == "unreachable") WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+        var silent = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        if (appId == "silent") { silent.Start(); WebRequest.DefaultWebProxy = new WebProxy("http://" + silent.LocalEndpoint); }
         var placement = Placement<InterstitialPlacement>("video2d-q1");
 
         Assert.True(Until(() => Logged(message)));
@@ -138,6 +141,7 @@ public class QuarafenTests : IDisposable
     [InlineData("invalid-q2", true)]
     [InlineData("paused-q2", false)]
     [InlineData("nofill-q2", true)]
+    [InlineData("vast-gone-q2", true)]
     public void Q2_UnfilledPlacementsFreeTheirSlot(string id, bool active)
     {
         var placement = Placement<InterstitialPlacement>(id);
@@ -149,17 +153,34 @@ public class QuarafenTests : IDisposable
         Assert.False(placement.TryPlayInterstitial("Back"));
     }
 
-    [Theory]
-    [InlineData("vast-q3", "Cta2dButton")]
-    [InlineData("video3d-q3", "Cta360Button")]
-    public void Q3_PlayerSceneReportsTheViewAndTheCallToActionThenReturns(string id, string button)
+    [Fact]
+    public void Q2_AFailedDownloadEndsOnlyItsOwnUnit()
     {
+        var gone = Placement<InterstitialPlacement>("video2d-gone-q2");
+        Assert.True(Until(() => Sent("GET /media/video2d-gone-q2") && AdManager.Instance.InterstitialAdUnitQueuesByPlacementId["video2d-gone-q2"].currentState == AdUnit.AdUnitState.Error));
+        var placement = Placement<InterstitialPlacement>("video2d-q2");
+        Assert.True(Until(() => placement.AdUnitIsReady));
+        UnityHost.Run(0.1f);
+        Assert.False(gone.AdUnitIsReady);
+        Assert.False(Logged("Error writing ad to file"));
+    }
+
+    [Theory]
+    [InlineData("vast-q3", "Cta2dButton", "Disabled")]
+    [InlineData("video3d-q3", "Cta360Button", "Forced")]
+    public void Q3_PlayerSceneReportsTheViewAndTheCallToActionThenReturns(string id, string button, string streamMode)
+    {
+        UnityHost.DataPath = UnityHost.PersistentDataPath;
+        new UserConfiguration { apiKey = "key", appId = "app", streamMode = streamMode }.Save();
         var placement = Placement<InterstitialPlacement>(id);
         Assert.True(Until(() => placement.AdUnitIsReady));
         string file = placement.loadedAdUnit.fileLocation;
         placement.TryPlayInterstitial("Back");
         Assert.True(Until(() => Events("/impression").Contains("Impression")));
 
+        UnityHost.Build(() => new GameObject("Wall").AddComponent<BoxCollider>().transform.position = new Vector3(3f, 0f, 0f));
+        LookAt("Wall");
+        UnityHost.Frame();
         LookAt(button);
         Assert.True(Until(() => !GameObject.Find(button)));
         Assert.True(GameObject.Find("CtaNotification/Text"));
@@ -174,8 +195,16 @@ public class QuarafenTests : IDisposable
         Assert.True(Until(() => Events("/impression").Length == 5 && (!id.StartsWith("vast") || Sent("/vast/event/fourthQuartile/") && Sent("/vast/event/complete/")), 1f));
         Assert.Equal(new[] { "Impression", "DisplayFirstQuartile", "DisplaySecondQuartile", "DisplayThirdQuartile", "DisplayFourthQuartile" }, Events("/impression"));
         Assert.False(File.Exists(file));
+        Assert.False(Logged("NullReferenceException"));
         if (id.StartsWith("vast"))
         {
+            var next = Placement<InterstitialPlacement>(id);
+            Assert.True(Until(() => next.AdUnitIsReady));
+            File.Delete(next.loadedAdUnit.fileLocation);
+            next.TryPlayInterstitial("Back");
+            Assert.True(Until(() => Logged("Error playing video ad unit") && SceneManager.GetActiveScene().name == "Back"));
+            Assert.False(Logged("doesn't exist"));
+
             var pings = server.Requests.Select(r => Regex.Match(r, "^GET /vast/(event/)?(\\w+)").Groups[2].Value).Where(p => p != "").ToList();
             Assert.Equal(new[] { "wrapper", "inline" }, pings.Take(2));
             Assert.True(pings.IndexOf("firstQuartile") < pings.IndexOf("midpoint") && pings.IndexOf("midpoint") < pings.IndexOf("thirdQuartile") && pings.IndexOf("thirdQuartile") < pings.IndexOf("fourthQuartile"));
@@ -186,11 +215,12 @@ public class QuarafenTests : IDisposable
     public void Q4_Object3dPlacementFitsTheModelAndReportsViewAndGaze()
     {
         UnityHost.Build(() => new GameObject("Main Camera", typeof(Camera), typeof(GvrHead)).tag = "MainCamera");
+        Placement<Object3dPlacement>("object3d-gone-q4", new Vector3(0f, 0f, -6f));
         var placement = Placement<Object3dPlacement>("object3d-q4", new Vector3(0f, 0f, 6f));
         placement.transform.localScale = Vector3.one * 2f;
         GvrHead.HeadRotation = Quaternion.Euler(0f, 90f, 0f);
 
-        Assert.True(Until(() => placement.GetComponentInChildren<MeshRenderer>() != null));
+        Assert.True(Until(() => placement.GetComponentInChildren<MeshRenderer>() != null && Logged("Acquired asset came back null")));
         var tooClose = Placement<Object3dPlacement>("object3d-q4-near", new Vector3(0.5f, 0.5f, 6f));
         UnityHost.Frame();
         Assert.False(tooClose.gameObject.activeSelf);

@@ -98,7 +98,11 @@ public class AdServer
         int status = 200;
         string type = "application/json";
         byte[] reply = new byte[0];
-        if (request.HttpMethod == "GET" && parts.Length == 2 && parts[1].EndsWith(".json"))
+        if (path.Contains("gone"))
+        {
+            status = 404;
+        }
+        else if (request.HttpMethod == "GET" && parts.Length == 2 && parts[1].EndsWith(".json"))
         {
             if (parts[1].StartsWith("unknown")) status = 404;
             else reply = Text(Config(!parts[1].StartsWith("inactive")));

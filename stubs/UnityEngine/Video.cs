@@ -1,4 +1,4 @@
-// Stand-in for Unity's VideoPlayer: renders nothing; every clip lasts 300 frames at 30 fps, and a missing local file is an error.
+// Stand-in for Unity's VideoPlayer: renders nothing; every URL's clip lasts 300 frames at 30 fps, counted once prepared; a missing local file is an error, and a VideoClip source (no clips here) never prepares.
 using System;
 using System.IO;
 
@@ -29,11 +29,11 @@ namespace UnityEngine.Video
         public bool isPrepared { get { return prepared; } }
         public bool isPlaying { get { return playing; } }
         public long frame { get { return currentFrame; } }
-        public ulong frameCount { get { return Frames; } }
+        public ulong frameCount { get { return prepared ? Frames : 0; } }
 
         public void Prepare()
         {
-            if (prepared) return;
+            if (prepared || source == VideoSource.VideoClip) return;
             preparing = true;
             Schedule();
         }
