@@ -89,7 +89,6 @@ namespace Quarafen.Internal
         {
             //https on some iOS builds cause file async to fail find all files
             //this fix seems to fixes the dns resolution failure of http to https
-            ServicePointManager.ServerCertificateValidationCallback -= MyRemoteCertificateValidationCallback;
             ServicePointManager.ServerCertificateValidationCallback += MyRemoteCertificateValidationCallback;
         
             try
