@@ -22,7 +22,7 @@ public class SpawnZone : MonoBehaviour
         if (_collider is SphereCollider)
         {
             var sphere = (SphereCollider)_collider;
-            return sphere.center + UnityEngine.Random.insideUnitSphere * sphere.radius;
+            return sphere.transform.TransformPoint(sphere.center + UnityEngine.Random.insideUnitSphere * sphere.radius);
         }
         else
         {

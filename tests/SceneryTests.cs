@@ -374,7 +374,7 @@ public class SceneryTests
     [Fact]
     public void J13_SpawnZoneAndTrigger()
     {
-        SpawnZone zone = null;
+        SpawnZone zone = null, ball = null;
         GameObject reef = null;
         Transform player = null;
         UnityHost.Build(() =>
@@ -384,6 +384,9 @@ public class SceneryTests
             z.SetParent(reef.transform);
             z.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
             zone = z.gameObject.AddComponent<SpawnZone>();
+            var b = Point("Ball", 0, 0, 30).gameObject;
+            b.AddComponent<SphereCollider>().radius = 2f;
+            ball = b.AddComponent<SpawnZone>();
             player = new GameObject("Player", typeof(SphereCollider), typeof(Rigidbody), typeof(SpawnTrigger)).transform;
         });
         UnityHost.Frame();
@@ -394,6 +397,7 @@ public class SceneryTests
             var p = zone.GetRandomPoint();
             Assert.InRange(p.x, 8f, 12f);
             Assert.InRange(p.y, -2f, 2f);
+            Assert.InRange(Vector3.Distance(new Vector3(0, 0, 30), ball.GetRandomPoint()), 0f, 2.001f);
         }
         player.position = new Vector3(10, 0, 0);
         UnityHost.Frame();
