@@ -26,7 +26,7 @@ public class SpawnZone : MonoBehaviour
         }
         else
         {
-            var box = (_collider as BoxCollider).bounds;
+            var box = _collider.bounds;
             Vector3 v = Vector3.zero;
             v.x = UnityEngine.Random.Range(box.min.x, box.max.x);
             v.y = UnityEngine.Random.Range(box.min.y, box.max.y);
