@@ -78,7 +78,7 @@ public class VastParser {
                 continue;
 
             //Parse tracking nodes to get urls for events that we are interested in
-            var xmlTrackings = xmlLinear.SelectNodes("//Tracking");
+            var xmlTrackings = xmlLinear.SelectNodes(".//Tracking");
             // Only the first URL met for an event type is kept; later Tracking elements with the
             // same event are ignored.
             if (xmlTrackings != null && xmlTrackings.Count > 0) {

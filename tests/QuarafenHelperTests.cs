@@ -48,6 +48,16 @@ public class QuarafenHelperTests
     }
 
     [Fact]
+    public void VastParserTakesTheLinearCreativesOwnTracking()
+    {
+        var vast = VastParser.Parse("<VAST><Ad><InLine><Creatives>"
+            + "<Creative><CompanionAds><Companion><TrackingEvents><Tracking event=\"creativeView\">companion</Tracking></TrackingEvents></Companion></CompanionAds></Creative>"
+            + "<Creative><Linear><TrackingEvents><Tracking event=\"creativeView\">linear</Tracking></TrackingEvents></Linear></Creative>"
+            + "</Creatives></InLine></Ad></VAST>");
+        Assert.Equal("linear", vast.trackingUris[VastEventType.CreativeView]);
+    }
+
+    [Fact]
     public void ValidateCreatesOrCompletesTheSettingsFile()
     {
         Assert.Equal("", UserConfiguration.EditorLoadFileOrDefault().apiKey);
