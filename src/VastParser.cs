@@ -98,7 +98,7 @@ public class VastParser {
             // The list is recreated for each Linear creative, so the URLs that remain are those
             // gathered on the last one.
             vastAdData.clickTrackingUris = new List<string>();
-            var xmlClickTrackingNodes = xmlLinear.SelectNodes("//ClickTracking");
+            var xmlClickTrackingNodes = xmlLinear.SelectNodes(".//ClickTracking");
             if (xmlClickTrackingNodes != null && xmlClickTrackingNodes.Count > 0 ) {
                 foreach (XmlNode xmlClickTrackingNode in xmlClickTrackingNodes) {
                     vastAdData.clickTrackingUris.Add(ParseNodeValue(xmlClickTrackingNode));
@@ -107,7 +107,7 @@ public class VastParser {
 
             // Overwritten by each later creative that finds a ClickThrough, so the last match
             // wins.
-            var xmlClickThrough = xmlLinear.SelectSingleNode("//ClickThrough");
+            var xmlClickThrough = xmlLinear.SelectSingleNode(".//ClickThrough");
             if(xmlClickThrough != null){
                 vastAdData.clickThroughUri = ParseNodeValue(xmlClickThrough);
             }
