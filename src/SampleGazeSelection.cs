@@ -24,7 +24,11 @@ public class SampleGazeSelection : MonoBehaviour
         {
             if(_trigger == null || hit.collider.gameObject != _trigger.gameObject)
             {
-                    
+                if (_trigger != null)
+                {
+                    _trigger.Reset();
+                }
+                _elapsedGazeTime = 0;
                 _trigger = hit.collider.gameObject.GetComponent<SampleTrigger>();                
             }
         }

@@ -253,6 +253,8 @@ public class QuarafenTests : IDisposable
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Object3dPlacement>().Length);
         Assert.Equal(20, UnityHost.Logs.Count(l => l.Contains("positioned too close")));
 
+        LookAt("InterstitialTrigger");
+        UnityHost.Run(1f);
         LookAt("AdRevolveTrigger");
         UnityHost.Run(1.4f);
         Assert.Single(server.Requests, r => r.Contains("[\"object3d-sample\"]"));
