@@ -99,7 +99,7 @@ public class SplineWalker : MonoBehaviour
 		if (lookForward)
 		{
 			_lookOffset = Vector3.Lerp(_lookOffset, _targetOffset - _offset, Time.deltaTime);
-			transform.LookAt(position + _lookOffset / distorsion + 2f * spline.GetDirection(_progress));
+			transform.LookAt(position + (distorsion != 0f ? _lookOffset / distorsion : Vector3.zero) + 2f * spline.GetDirection(_progress));
 		}
 	}
 

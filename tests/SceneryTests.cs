@@ -106,7 +106,8 @@ public class SceneryTests
             once = Walker(spline, SplineWalkerMode.Once);
             loop = Walker(spline, SplineWalkerMode.Loop);
             pingPong = Walker(spline, SplineWalkerMode.PingPong);
-            loop.lookForward = true;
+            loop.lookForward = once.lookForward = true;
+            once.distorsion = 0f;
             decorator = new GameObject("Corals").AddComponent<SplineDecorator>();
             decorator.spline = spline;
             decorator.frequency = 3;
@@ -120,6 +121,7 @@ public class SceneryTests
 
         UnityHost.Run(1.2f);
         Near(new Vector3(3f, 0, 0), once.transform.position);
+        Near(Vector3.right, once.transform.forward);
         Near(new Vector3(0.6f, 0, 0), loop.transform.position);
         Near(new Vector3(2.4f, 0, 0), pingPong.transform.position);
         Near(Vector3.right, loop.transform.forward);
