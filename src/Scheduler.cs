@@ -118,7 +118,8 @@ public class Scheduler : MonoBehaviour {
             item.SetRemoveFlag(item.priority.GetQueueFlag());
             item.ClearRemoveFlag(priority.GetQueueFlag());
             item.priority = priority;
-            _objects.Add(item);
+            if (!_objects.Acquire(priority).Contains(item))
+                _objects.Add(item);
             if(item.obj is IPriorityCallback)
             {
                 (item.obj as IPriorityCallback).OnPriorityChanged(priority);

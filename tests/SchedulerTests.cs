@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -134,6 +136,26 @@ public class SchedulerTests
         int near = t[0].ticks;
         UnityHost.Run(0.5f);
         Assert.Equal(near, t[0].ticks);
+    }
+
+    [Fact]
+    public void PriorityChangedAwayAndBackKeepsOneQueueEntry()
+    {
+        Tally a = null, b = null;
+        UnityHost.Build(() =>
+        {
+            NewScheduler();
+            a = Add(SchedulePriority.High);
+            b = Add(SchedulePriority.High);
+            Scheduler.Register(a);
+            Scheduler.Register(b);
+        });
+        UnityHost.Frame();
+        var info = ((Dictionary<ISchedulable, Scheduler.Info>)typeof(Scheduler).GetField("_mapping", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Scheduler.Instance))[a];
+        Scheduler.Instance.SetPriority(info, SchedulePriority.Low);
+        Scheduler.Instance.SetPriority(info, SchedulePriority.High);
+        UnityHost.Run(1f);
+        Assert.Equal(a.ticks, b.ticks);
     }
 
     [Fact]
