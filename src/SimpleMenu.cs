@@ -12,7 +12,7 @@ public class SimpleMenu : MonoBehaviour
 {
     public static bool True() { return true; }
     public static bool Disabled() { return true; }
-    public static bool False() { return true; }
+    public static bool False() { return false; }
     [SerializeField]
     protected MenuViewFactory _factory;
     [SerializeField]
