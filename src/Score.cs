@@ -99,10 +99,10 @@ public class Score
     void SimpleMult()
     {
         // With defaults, the fifth correct answer gives 1.0, the sixth 1.25, and the seventeenth
-        // 4.0. Growth stops once Multiplier exceeds MaxMultiplier.
+        // 4.0. Growth stops at MaxMultiplier.
         if (nCorrectInARow >= MultiplierThreshold && Multiplier <= MaxMultiplier)
         {
-            Multiplier = BasicMultiplier + (nCorrectInARow - MultiplierThreshold) * MultiplierInc;
+            Multiplier = Mathf.Min(BasicMultiplier + (nCorrectInARow - MultiplierThreshold) * MultiplierInc, MaxMultiplier);
         }
     }
 

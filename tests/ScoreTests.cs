@@ -30,7 +30,7 @@ public class ScoreTests
     }
 
     [Fact]
-    public void StreakGrowsPastThresholdStopsPastMaxAndWrongRestartsIt()
+    public void StreakGrowsPastThresholdStopsAtMaxAndWrongRestartsIt()
     {
         var s = new Score { BasicPenalty = 10 };
         s.Reset();
@@ -39,9 +39,9 @@ public class ScoreTests
         for (int i = 0; i < 12; i++) s.Correct();
         Assert.Equal(4f, s.Multiplier);
         s.Correct();
-        Assert.Equal(4.25f, s.Multiplier);
+        Assert.Equal(4f, s.Multiplier);
         s.Correct();
-        Assert.Equal(4.25f, s.Multiplier);
+        Assert.Equal(4f, s.Multiplier);
 
         float before = s.Value;
         s.Wrong();
