@@ -86,7 +86,7 @@ using Random = UnityEngine.Random;
             var w = randomTerrainX * terrain.terrainData.size.x;
             var h = randomTerrainZ * terrain.terrainData.size.z;
 
-            var pos = new Vector3(w, 0, h);
+            var pos = terrain.transform.position + new Vector3(w, 0, h);
             pos.y = terrain.SampleHeight(pos);
 
             upVector = terrain.terrainData.GetInterpolatedNormal(randomTerrainX, randomTerrainZ);

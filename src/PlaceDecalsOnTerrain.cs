@@ -27,7 +27,7 @@ public class PlaceDecalsOnTerrain : MonoBehaviour
 		Terrain terrain = Terrain.activeTerrain;
 		var randomXPos = Random.Range(0f, 1f) * terrain.terrainData.size.x;
 		var randomZPos = Random.Range(0f, 1f) * terrain.terrainData.size.z;
-		var spawnPos = new Vector3(randomXPos, 0f, randomZPos);
+		var spawnPos = terrain.transform.position + new Vector3(randomXPos, 0f, randomZPos);
 		spawnPos.y = terrain.SampleHeight(spawnPos);
 
 		return spawnPos;
