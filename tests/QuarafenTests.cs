@@ -237,6 +237,12 @@ public class QuarafenTests : IDisposable
         GvrHead.HeadRotation = Quaternion.Euler(0f, 90f, 0f);
         Assert.True(Until(() => Events("/analytics").Length == 4));
         Assert.Equal(new[] { "EnterView", "StartGaze", "EndGaze", "LeaveView" }, Events("/analytics").Take(2).Concat(Events("/analytics").Skip(2).OrderBy(e => e)));
+
+        Placement<Object3dPlacement>("object3d-q4-cut", new Vector3(0f, 0f, -12f));
+        Assert.True(Until(() => RemoteConnectionManager.loadFromCacheCoroutine != null));
+        Singleton<RemoteConnectionManager>.Instance.TerminateAllConnections();
+        var after = Placement<Object3dPlacement>("object3d-q4-after", new Vector3(6f, 0f, 0f));
+        Assert.True(Until(() => after.GetComponentInChildren<MeshRenderer>() != null));
     }
 
     [Fact]
