@@ -89,7 +89,7 @@ public class DaydreamIngamePopup : MonoBehaviour
         }
     }
 
-    public void Conitune()
+    public void Continue()
     {
         if (_continueCallback != null)
         {
@@ -100,7 +100,7 @@ public class DaydreamIngamePopup : MonoBehaviour
         }
     }
 
-    public void StartCoverns()
+    public void StartCaverns()
     {
         Analytics.CustomEvent("IngamePopup:Caverns");
         if (Platform.IsDaydream && GameManager.IsCavernsUnlocked)
