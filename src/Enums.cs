@@ -1,6 +1,9 @@
+using System;
+
 /// <summary>
 /// Shared enumerations: Bezier control-point modes, the game mode that XPlayer and XFish check for
-/// Predator, and controller connection, API status and battery states, which use Error = -1.
+/// Predator, controller connection, API status and battery states, which use Error = -1, and the
+/// scheduler's queue ids, spline walker modes and spawn heights.
 /// </summary>
 public enum BezierControlPointMode
 {
@@ -41,4 +44,30 @@ public enum GvrControllerBatteryLevel
     Medium,
     AlmostFull,
     Full
+}
+
+/// Enumerates queue identifiers.
+///
+[Flags]
+public enum QueueId {
+  Idle,
+  Low,
+  Normal,
+  High,
+  Unrestricted,
+  Balancing,
+  Count,
+}
+
+public enum SplineWalkerMode {
+	Once,
+	Loop,
+	PingPong
+}
+
+public enum SpawnHeight {
+	Top,
+	Middle,
+	Bottom,
+	Full
 }
