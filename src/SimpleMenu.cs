@@ -119,8 +119,8 @@ public class SimpleMenu : MonoBehaviour
 
         // IsAvailable is read only here, so an availability change shows only after the next Add
         // or Remove triggers a rebuild.
-        var missing = _options.Where(o => o.IsAvailable()).GroupBy(o => o.Category);
-        foreach (var category in missing)
+        var categories = _options.Where(o => o.IsAvailable()).GroupBy(o => o.Category);
+        foreach (var category in categories)
         {
             var page = AppendPage(category.Key);
             foreach (var option in category)

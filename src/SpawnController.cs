@@ -138,12 +138,12 @@ public class SpawnController : MonoBehaviour
                 if (info.isDead)
                     continue;
 
-                var sqrDist = Vector3.Distance(playerPos, info.GetActualPosition());
-                if (info.isSpawned && sqrDist >= unloadRadius)
+                var distance = Vector3.Distance(playerPos, info.GetActualPosition());
+                if (info.isSpawned && distance >= unloadRadius)
                 {
                     Unload(info);
                 }
-                else if (!info.isSpawned && sqrDist <= loadRadius)
+                else if (!info.isSpawned && distance <= loadRadius)
                 {
                     _toSpawn.Enqueue(info);
                 }

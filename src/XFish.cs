@@ -56,7 +56,7 @@ public class XFish : Poolable
         var rb = other.attachedRigidbody;
         if (rb != null)
         {
-            var player = other.attachedRigidbody.gameObject.GetComponent<XPlayer>();
+            var player = rb.gameObject.GetComponent<XPlayer>();
             if (player != null)
             {
                 if (GameManager.Mode != GameMode.Predator)
@@ -67,8 +67,8 @@ public class XFish : Poolable
                     return;
                 }
 
-                var cast = SimplePool.Create<Corpse>(corpse, transform.position, transform.rotation);
-                cast.transform.localScale = transform.localScale;
+                var remains = SimplePool.Create(corpse, transform.position, transform.rotation);
+                remains.transform.localScale = transform.localScale;
                 _controller.Kill(this);
 
                 player.OnKill();
