@@ -63,7 +63,7 @@ public class IdleGoal : Goal
 
 	public override float Tick(float elapsedTime)
 	{
-		if (CanAttack() == true)
+		if (CanAttack())
 		{
 			_peaceTime += elapsedTime;
 			if (_peaceTime >= attackInterval)

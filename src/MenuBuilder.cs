@@ -2,5 +2,4 @@ using UnityEngine;
 
 public class MenuBuilder : MonoBehaviour
 {
-	public MenuBuilder() {}
 }

@@ -193,7 +193,7 @@ public class Move : MonoBehaviour
 
             // Overlaps are gathered once at the unadjusted candidate position, using the phantom's
             // 4-unit radius.
-            overlapCount = Physics.OverlapSphereNonAlloc(pos, ourCollider.radius - 0, overlapped);
+            overlapCount = Physics.OverlapSphereNonAlloc(pos, ourCollider.radius, overlapped);
             for (int i = 0; i < overlapCount; ++i)
             {
                 var col = overlapped[i];

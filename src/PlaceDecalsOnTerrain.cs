@@ -16,7 +16,7 @@ public class PlaceDecalsOnTerrain : MonoBehaviour
 	{
 		for (int i = 0; i < _count; i++)
 		{
-			var decal = (RandomPointsDecalGenerator)Instantiate(_generatorPrefabs[Random.Range(0, _generatorPrefabs.Length)]);
+			var decal = Instantiate(_generatorPrefabs[Random.Range(0, _generatorPrefabs.Length)]);
 			decal.transform.SetParent(transform);
 			decal.transform.position = GetRandomPointOnTerrain();
 		}

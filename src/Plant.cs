@@ -4,7 +4,6 @@
  * nudging its body sideways. When the player moves beyond that range, the coroutine is stopped and
  * the plant is hidden again.
  */
-using System.CodeDom.Compiler;
 using UnityEngine;
 using System.Collections;
 
@@ -27,7 +26,7 @@ public class Plant : MonoBehaviour
 	/// <summary>
 	/// Within 4 units, the skinned mesh keeps updating even off screen.
 	/// </summary>
-	public float sqrDist2 = 16 * 1;
+	public float sqrDist2 = 16;
 
 	private Coroutine coroutine;
 

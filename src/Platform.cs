@@ -25,7 +25,7 @@ public class Platform : MonoBehaviour
     public Transform genericMenu;
     public bool useControllerInEditor;
 
-    [HeaderAttribute("Localization")]
+    [Header("Localization")]
     public string touchPadId;
     public string appButtonId;
 

@@ -1,5 +1,4 @@
 using System;
-using Gvr.Internal;
 using UnityEngine;
 
 /// Enumerates queue bitflags.

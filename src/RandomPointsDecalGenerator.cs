@@ -42,7 +42,7 @@ public class RandomPointsDecalGenerator : MonoBehaviour
 	private void InstantiatePrefab(Vector3 point)
 	{
 		var prefab = _prefabs[Random.Range(0, _prefabs.Length)];
-		GameObject go = (GameObject)Instantiate(prefab);
+		GameObject go = Instantiate(prefab);
 		go.transform.SetParent(transform);
 
 		float y = Terrain.activeTerrain != null ? Terrain.activeTerrain.SampleHeight(point) : 0f;

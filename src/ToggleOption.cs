@@ -25,7 +25,7 @@ public class ToggleOption : BaseToggleOption
 
 	public override bool IsAvailable()
 	{
-		return _isAvailable ();;
+		return _isAvailable();
 	}
 
 	protected override bool IsOn()

@@ -104,8 +104,6 @@ public class WorldGrid : MonoBehaviour
 
 		worldSize = Mathf.RoundToInt(Mathf.Max(terrainSize.x, terrainSize.z)) / stepSize;
 		worldHeight = Mathf.RoundToInt(terrainSize.y) / stepSize;
-
-		int activeCells	= activeSize / stepSize;
 	}
 
 	#endregion
