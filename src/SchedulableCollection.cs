@@ -36,7 +36,7 @@ public class SchedulableCollection
     private SchedulableList[] _objects;
     public SchedulableCollection()
     {
-        _objects = new SchedulableList[6];
+        _objects = new SchedulableList[(int)QueueId.Count];
         for (int i = 0; i < _objects.Length; i++)
             _objects[i] = new SchedulableList((QueueId)i);
     }

@@ -14,7 +14,7 @@ public class Scheduler : MonoBehaviour {
         public float tickTime = 0;
         private QueueFlag _removeMe;
 
-        private byte[] _processingFlags = new byte[6];
+        private byte[] _processingFlags = new byte[(int)QueueId.Count];
 
 
         public bool IsProcessed(QueueId queue, byte processingId)
