@@ -232,8 +232,8 @@ namespace Quarafen.Internal
 			foreach (KeyValuePair<string, PlacementAccessor> pair in Instance.sceneObject3dPlacementsByPlacementId)
 			{
 				Vector3 placementPosition = pair.Value.hierarchyPlacement.transform.position;
-				float distance = (position - placementPosition).sqrMagnitude;
-				if (distance < MIN_PLACEMENT_DISTANCE) return false;
+				float sqrDistance = (position - placementPosition).sqrMagnitude;
+				if (sqrDistance < MIN_PLACEMENT_DISTANCE) return false;
 			}
 
 			// Add throws if this ID is already registered in the current scene.
@@ -455,9 +455,9 @@ namespace Quarafen.Internal
 				{
 					// Gives the data to the first 3D unit that has none yet, so payloads fill
 					// queued units in order; First throws if every unit already has data.
-					Object3dAdUnit sOAdUnit = Instance._object3dAdUnitQueuesByPlacementId[info.placementId].First(o3au => o3au.info == null);
-					HandlePlacementUpdate(sOAdUnit.PlacementId, info.sandbox);
-					sOAdUnit.LoadData(info);
+					Object3dAdUnit object3dAdUnit = Instance._object3dAdUnitQueuesByPlacementId[info.placementId].First(o3au => o3au.info == null);
+					HandlePlacementUpdate(object3dAdUnit.PlacementId, info.sandbox);
+					object3dAdUnit.LoadData(info);
 				}
 				else if (Instance._interstitialAdUnitQueuesByPlacementId.ContainsKey(info.placementId))
 				{

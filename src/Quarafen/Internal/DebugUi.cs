@@ -32,7 +32,7 @@ namespace Quarafen.Internal
         {
             _rectTransform = GetComponent<RectTransform>();
             _textField = transform.Find("Text").GetComponent<Text>();
-            SceneManager.sceneLoaded += (SCENE, MODE) => { HandleSceneLoaded(); };
+            SceneManager.sceneLoaded += (scene, mode) => { HandleSceneLoaded(); };
             InitializeInScene();
         }
 

@@ -7,13 +7,13 @@ namespace Quarafen.Internal {
 		private CtaButton currentlySelectedButton;
 
 		void Update () {
-			GameObject temp = currentlySelectedGo;
-			CtaButton otherTemp = currentlySelectedButton;
+			GameObject previousGo = currentlySelectedGo;
+			CtaButton previousButton = currentlySelectedButton;
 
 			RaycastHit hit;
 			if (Physics.Raycast(transform.position, transform.forward, out hit)) {
 				currentlySelectedGo = hit.collider.gameObject;
-				if (currentlySelectedGo != temp) {
+				if (currentlySelectedGo != previousGo) {
 					currentlySelectedButton = hit.collider.gameObject.GetComponent<CtaButton>();
 					if (currentlySelectedButton != null) currentlySelectedButton.OnLookAt();
 				}
@@ -22,8 +22,8 @@ namespace Quarafen.Internal {
 				currentlySelectedButton = null;
 			}
 
-			if (otherTemp != null && temp != currentlySelectedGo) {
-				otherTemp.OnLookAway();
+			if (previousButton != null && previousGo != currentlySelectedGo) {
+				previousButton.OnLookAway();
 			}
 		}
 	}

@@ -34,10 +34,10 @@ namespace Quarafen.Internal
                 AndroidJavaClass versionClass = new AndroidJavaClass("android.os.Build$VERSION");
                 AndroidJavaClass codeClass = new AndroidJavaClass("android.os.Build$VERSION_CODES");
 
-                int intObj = versionClass.GetStatic<int>("SDK_INT");
-                int honeyCombObj = codeClass.GetStatic<int>("HONEYCOMB");
+                int sdkInt = versionClass.GetStatic<int>("SDK_INT");
+                int honeycomb = codeClass.GetStatic<int>("HONEYCOMB");
  
-                if (intObj < honeyCombObj)
+                if (sdkInt < honeycomb)
                 {
                     try
                     {

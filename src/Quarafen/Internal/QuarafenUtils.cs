@@ -10,12 +10,12 @@ namespace Quarafen.Internal {
     public static class QuarafenUtils {
         public static string GetMd5Hash(string input) {
             using (MD5 md5 = MD5.Create()) {
-                byte[] inputBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(input));
+                byte[] hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(input));
                 StringBuilder stringBuilder = new StringBuilder();
-                for (int i = 0; i < inputBytes.Length; i++) {
+                for (int i = 0; i < hashBytes.Length; i++) {
                     // "x2" writes each byte as two lowercase hex digits, so byte 10 becomes "0a"
                     // and the 16-byte digest always gives 32 characters.
-                    stringBuilder.Append(inputBytes[i].ToString("x2"));
+                    stringBuilder.Append(hashBytes[i].ToString("x2"));
                 }
                 var output = stringBuilder.ToString();
                 QuarafenLogger.LogDeveloper(string.Format("Generated Md5[{0}] from input [{1}]", output, input));
