@@ -111,7 +111,7 @@ namespace Quarafen.Internal {
 		public static void SubmitVastEvent(IVastEvent vastEvent) {
 			List<String> trackingUrls = vastEvent.trackingUrls;
 			foreach (String url in trackingUrls) {
-				Singleton<RemoteConnectionManager>.Instance.StartCoroutine(Singleton<RemoteConnectionManager>.Instance.SendWebRequest(url, null, null, null, null, null));
+				Instance.StartCoroutine(Instance.SendWebRequest(url, null, null, null, null, null));
 			}
 		}
 
@@ -183,11 +183,11 @@ namespace Quarafen.Internal {
 		 */
 
 		private static void DispatchInternalWebRequest(string url, string postJson, ResponseHandler successCallback, ResponseHandler errorCallback, bool isConfigRequest = false) {
-			Singleton<RemoteConnectionManager>.Instance.StartCoroutine(Singleton<RemoteConnectionManager>.Instance.SendWebRequest(url, isConfigRequest ? _configHeaders : _genericHeaders, postJson, successCallback, errorCallback, null));
+			Instance.StartCoroutine(Instance.SendWebRequest(url, isConfigRequest ? _configHeaders : _genericHeaders, postJson, successCallback, errorCallback, null));
 		}
 
 		private static void DispatchVastRequest(string url, AdUnitInfo info, ResponseHandler successCallback, ResponseHandler errorHandler) {
-			Singleton<RemoteConnectionManager>.Instance.StartCoroutine(Singleton<RemoteConnectionManager>.Instance.SendWebRequest(url, null, null, successCallback, errorHandler, new RemoteOriginData(info)));
+			Instance.StartCoroutine(Instance.SendWebRequest(url, null, null, successCallback, errorHandler, new RemoteOriginData(info)));
 
 		}
 
@@ -250,13 +250,13 @@ namespace Quarafen.Internal {
 			if (vastData == null) {
 				int retryCount = origin.adUnitInfo.vastAdData.retryCount;
 
-				if (retryCount < 5) {
+				if (retryCount < VastAdDataCollection.MAX_VAST_RETRIES) {
 					origin.adUnitInfo.vastAdData.retryCount++;
 
 					QuarafenLogger.LogDeveloper(String.Format("Retrying VAST request, Attempt {0}", retryCount));
-					Singleton<RemoteConnectionManager>.Instance.StartCoroutine(Singleton<RemoteConnectionManager>.Instance.DelayedVastRetry(origin.adUnitInfo.resourceUrl, origin.adUnitInfo));
+					Instance.StartCoroutine(Instance.DelayedVastRetry(origin.adUnitInfo.resourceUrl, origin.adUnitInfo));
 				} else {
-					QuarafenLogger.LogInfo(String.Format("Could not fill VAST request after {0} retries.", 5));
+					QuarafenLogger.LogInfo(String.Format("Could not fill VAST request after {0} retries.", VastAdDataCollection.MAX_VAST_RETRIES));
 					AdManager.HandleAdUnitFailure(origin.adUnitInfo.placementId);
 				}
 
@@ -273,7 +273,7 @@ namespace Quarafen.Internal {
 
 				if (origin.adUnitInfo.vastAdData.ResolveMediaFile()) {
 					QuarafenLogger.LogDebug(String.Format("Vast ad resolved to url: {0}", origin.adUnitInfo.vastAdData.sourceUrl));
-					Singleton<RemoteConnectionManager>.Instance.HandleAdUnitInfoSuccess(origin.adUnitInfo);
+					Instance.HandleAdUnitInfoSuccess(origin.adUnitInfo);
 				} else {
 					SubmitVastEvent(new VastErrorEvent(origin.adUnitInfo.vastAdData));
 
@@ -449,23 +449,23 @@ namespace Quarafen.Internal {
 
 		private static void InitializeHeaders() {
 			_configHeaders = new Dictionary<string, string> ();
-			_configHeaders ["Accept"] = "application/json";
+			_configHeaders [HeaderKeys.ACCEPT] = "application/json";
 
 			_genericHeaders = new Dictionary<string, string> ();
-			_genericHeaders ["Accept"] = "application/json";
-			_genericHeaders ["apikey"] = AdManager.Instance.apiKey;
-			_genericHeaders ["appkey"] = AdManager.Instance.appId;
-			_genericHeaders ["Content-type"] = "application/json";
-			_genericHeaders ["device-id"] = SystemInfo.deviceUniqueIdentifier;
+			_genericHeaders [HeaderKeys.ACCEPT] = "application/json";
+			_genericHeaders [HeaderKeys.API_KEY] = AdManager.Instance.apiKey;
+			_genericHeaders [HeaderKeys.APP_KEY] = AdManager.Instance.appId;
+			_genericHeaders [HeaderKeys.CONTENT_TYPE] = "application/json";
+			_genericHeaders [HeaderKeys.DEVICE_ID] = SystemInfo.deviceUniqueIdentifier;
 			if (VRSettings.loadedDeviceName != string.Empty || VRDevice.model != string.Empty) {
-				_genericHeaders ["hmd"] = VRSettings.loadedDeviceName + " | " + VRDevice.model;
+				_genericHeaders [HeaderKeys.HMD] = VRSettings.loadedDeviceName + " | " + VRDevice.model;
 			}
-			_genericHeaders ["platform"] = Application.platform.ToString ();
-			_genericHeaders ["plugin-version"] = "1.7.0";
-			_genericHeaders ["session-id"] = _sessionId;
+			_genericHeaders [HeaderKeys.PLATFORM] = Application.platform.ToString ();
+			_genericHeaders [HeaderKeys.PLUGIN_VERSION] = AdManager.PLUGIN_VERSION_NUMBER;
+			_genericHeaders [HeaderKeys.SESSION_ID] = _sessionId;
 
 			if (_advertisingId != null) {
-				_genericHeaders ["advertising-id"] = _advertisingId;
+				_genericHeaders [HeaderKeys.ADVERTISING_ID] = _advertisingId;
 			}
 		}
 	}
