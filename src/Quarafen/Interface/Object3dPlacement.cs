@@ -164,14 +164,12 @@ namespace Quarafen.Interface
 
         private void ActivateAdUnit(Object3dAdUnit adUnit)
         {
-            activeAdUnitModel = Instantiate(adUnit.Prefab) as GameObject;
+            activeAdUnitModel = Instantiate(adUnit.Prefab);
             activeAdUnitModel.layer = AdManager.QuarafenLayer;
 
             Renderer[] renderers = activeAdUnitModel.GetComponentsInChildren<Renderer>();
 
-            Bounds bounds =  new Bounds();
-
-            bounds = new Bounds();
+            Bounds bounds = new Bounds();
             foreach(MeshRenderer mr in renderers.OfType<MeshRenderer>())
             {
 

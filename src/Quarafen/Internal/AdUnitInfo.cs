@@ -23,7 +23,7 @@ namespace Quarafen.Internal
 			this.requestId = requestId;
 			this.resourceUrl = dataSourceUrl;
 			this.clickThroughUrl = clickThroughUrl;
-			this. duration = duration;
+			this.duration = duration;
 			this.sandbox = sandbox;
 
 			this.isVast = isVast;

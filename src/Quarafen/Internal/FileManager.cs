@@ -75,7 +75,7 @@ namespace Quarafen.Internal
 		{
 			if(md5ToFiles.ContainsKey(md5))
 			{
-				return new FileInfo(md5ToFiles[md5].FullName).FullName;
+				return md5ToFiles[md5].FullName;
 			}
 			return null;
 		}

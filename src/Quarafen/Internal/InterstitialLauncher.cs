@@ -216,8 +216,7 @@ namespace Quarafen.Internal
 			// Clean up file on disk after use, unless it's being used in another interstitial.
 			if (AdManager.Instance.StreamMode == InternalStreamMode.Disabled)
 			{
-				InterstitialAdUnit otherAdUnitOnSameFile = null;
-				otherAdUnitOnSameFile = AdManager.Instance.activeInterstitialAdUnits.FirstOrDefault(aui => aui.fileLocation == playOperationInfo.adUnit.fileLocation);
+				InterstitialAdUnit otherAdUnitOnSameFile = AdManager.Instance.activeInterstitialAdUnits.FirstOrDefault(aui => aui.fileLocation == playOperationInfo.adUnit.fileLocation);
 				if (otherAdUnitOnSameFile == null)
 				{
 					FileManager.DeleteAdFromDisk(QuarafenUtils.GetMd5Hash(playOperationInfo.adUnit.SourceUrl));

@@ -1,5 +1,4 @@
 using System;
-using HierarchyInterface = Quarafen.Interface;
 using System.Linq;
 using UnityEngine;
 
@@ -46,7 +45,7 @@ namespace Quarafen.Internal
 			unfilledTrigger.transform.localScale = Vector3.one;
 			unfilledTrigger.transform.localRotation = Quaternion.Euler(Vector3.zero);
 
-			unfilledCollider = (Collider)unfilledTrigger.AddComponent<BoxCollider>();
+			unfilledCollider = unfilledTrigger.AddComponent<BoxCollider>();
 			unfilledCollider.isTrigger = true;
 
 			float unfilledDiameter = Mathf.Max(unfilledCollider.bounds.size.x, unfilledCollider.bounds.size.y);
@@ -291,8 +290,7 @@ namespace Quarafen.Internal
 			// approximately "pixelSize" pixels wide.
 			// Math comes from this formula:
 			// (pixels to take up) / (look at 1) = (size of the object facing in camera direction) / (distance of object to camera)
-			float maxDistance = (diameter * 57.29578f * Screen.height) / (pixelSize * sceneCamera.fieldOfView);
-			return maxDistance;
+			return (diameter * Mathf.Rad2Deg * Screen.height) / (pixelSize * sceneCamera.fieldOfView);
 		}
 	}
 }

@@ -52,8 +52,7 @@ namespace Quarafen.Internal {
         /// </summary>
         /// <returns></returns>
         public bool ResolveMediaFile() {
-            bool resolved = SelectMediaFile();
-            return resolved;
+            return SelectMediaFile();
         }
 
         /// <summary>
