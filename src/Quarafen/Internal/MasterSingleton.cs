@@ -7,15 +7,15 @@ namespace Quarafen.Internal
         protected MasterSingleton() { }
         protected void InitializeBase()
         {
-            if (MasterSingleton<T>.Instance != this)
+            if (Instance != this)
             {
                 Destroy(gameObject);
             }
             else
             {
-                if (Singleton<T>._instance == null)
+                if (_instance == null)
                 {
-                    Singleton<T>._instance = (T)FindObjectOfType(typeof(T));
+                    _instance = (T)FindObjectOfType(typeof(T));
                 }
 
                 DontDestroyOnLoad(gameObject);

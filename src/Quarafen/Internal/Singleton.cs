@@ -11,11 +11,11 @@ namespace Quarafen.Internal
         {
             get
             {
-                if (Singleton<T>._instance == null)
+                if (_instance == null)
                 {
-                    Singleton<T>._instance = (T)FindObjectOfType(typeof(T));
+                    _instance = (T)FindObjectOfType(typeof(T));
                 }
-                return Singleton<T>._instance;
+                return _instance;
             }
         }
     }
